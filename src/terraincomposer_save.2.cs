@@ -52,6 +52,8 @@ public partial class terraincomposer_save : MonoBehaviour {
 					if (terrains.Count>1)
 						file_temp+= "_"+prelayer.count_terrain;
 					export_texture_to_file(export_path,file_temp,export_texture);
+					if (heightmap_output)
+						System.IO.File.WriteAllBytes(export_path+"/"+file_temp+".raw",export_bytes);
 					// The texture is shrunk after saving so the next terrain starts from an empty
 					// texture.
 					export_texture.Resize(0,0);
@@ -267,11 +269,11 @@ public partial class terraincomposer_save : MonoBehaviour {
 							// unlink widens that band. For example, with height 1 to 3, width 1 to
 							// 2, height_calc 1 and unlink 0.2, the band is 1.3 to 1.7, clamped to
 							// width_start and width_end.
-							float width_value=(((width_spread)*(height_calc/height_spread))-(tree_prefab.unlink)*height_calc)+tree_prefab.width_start;
+							float width_value=(((width_spread)*(height_spread==0?0:height_calc/height_spread))-(tree_prefab.unlink)*height_calc)+tree_prefab.width_start;
 							if (width_value<tree_prefab.width_start)
 								width_value=tree_prefab.width_start;
 							
-							float width_value2=(((width_spread)*(height_calc/height_spread))+(tree_prefab.unlink)*height_calc)+tree_prefab.width_start;
+							float width_value2=(((width_spread)*(height_spread==0?0:height_calc/height_spread))+(tree_prefab.unlink)*height_calc)+tree_prefab.width_start;
 							if (width_value2>tree_prefab.width_end)
 								width_value2=tree_prefab.width_end;
 							
@@ -490,7 +492,7 @@ public partial class terraincomposer_save : MonoBehaviour {
 							// This is the 0 to 1 position of scale.x within its range. Y and Z
 							// follow it within an unlink-widened band, in the same way as tree
 							// width.
-							float scalex_value=scalex_calc/scalex_spread;
+							float scalex_value=scalex_spread==0?0:scalex_calc/scalex_spread;
 							// SCALE Y
 							float scaley_spread=object_prefab.scale_end.y-object_prefab.scale_start.y;
 							float scaley_value=scaley_spread*scalex_value-(object_prefab.unlink_y)*scalex_calc+object_prefab.scale_start.y;
@@ -649,8 +651,7 @@ public partial class terraincomposer_save : MonoBehaviour {
 						}
 						continue;
 					case layer_output_enum.heightmap:
-						if (!button_export) 
-							preterrain.heights[heightmap_y,heightmap_x]=filter_value*subfilter_value*current_layer.strength; // WRITE TO HEIGHTMAP
+						preterrain.heights[heightmap_y,heightmap_x]=filter_value*subfilter_value*current_layer.strength; // WRITE TO HEIGHTMAP
 						break;
 					}
 					// With stitch on, edge pixels copy the alpha of the neighbouring terrain so
@@ -708,11 +709,11 @@ public partial class terraincomposer_save : MonoBehaviour {
 						export_color_temp[2]=byte_lo*1f/255;
 						export_color_temp[3]=0;
 						// The raw heights use two bytes per sample, high byte first, with rows
-						// 2049 samples wide.
-						export_bytes[heightmap_x*2+heightmap_y*2049*2]=(byte)byte_hi;
-						export_bytes[heightmap_x*2+1+heightmap_y*2049*2]=(byte)byte_lo;						
+						// as wide as the heightmap.
+						export_bytes[heightmap_x*2+heightmap_y*(int)preterrain.heightmap_resolution*2]=(byte)byte_hi;
+						export_bytes[heightmap_x*2+1+heightmap_y*(int)preterrain.heightmap_resolution*2]=(byte)byte_lo;						
 					}
-					export_texture.SetPixel(map_x,map_y,export_color_temp);
+					export_texture.SetPixel(color_output||splat_output?map_x:heightmap_x,color_output||splat_output?map_y:heightmap_y,export_color_temp);
 				}
 				else	{
 					Color splat_color=new Color();

@@ -7,13 +7,9 @@ using UnityEngine;
 
 public partial class terraincomposer_save : MonoBehaviour
 {
-	/// <summary>
-	/// The cleared array is sized from preterrain1's detail resolution before the null check on its
-	/// terrain, so a missing terrain fails at this line rather than returning.
-	/// </summary>
 	public virtual void terrain_reset_grass(terrain_class preterrain1, bool all)
 	{
-		int[,] grass = new int[preterrain1.terrain.terrainData.detailResolution, preterrain1.terrain.terrainData.detailResolution];
+		int[,] grass = preterrain1.terrain ? new int[preterrain1.terrain.terrainData.detailResolution, preterrain1.terrain.terrainData.detailResolution] : new int[0, 0];
 		int i;
 		if (!all)
 		{
@@ -57,13 +53,13 @@ public partial class terraincomposer_save : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The last remaining entry is set to null rather than removed, so the list never becomes
-	/// empty. In that case the tile reset on terrains[0] would then dereference null.
+	/// The last remaining entry is replaced by an empty one rather than removed, so the list never
+	/// becomes empty.
 	/// </summary>
 	public virtual void erase_terrain(int number)
 	{
 		if (terrains.Count > 1) terrains.RemoveAt(number);
-		else terrains[number] = null;
+		else terrains[number] = new terrain_class();
 		if (terrains.Count == 1)
 		{
 			terrains[0].tile_x = 0;
@@ -526,7 +522,7 @@ public partial class terraincomposer_save : MonoBehaviour
 			}
 			if (grass_output)
 			{
-				terrains[i].grass_detail = new detail_class[preterrain.terrain.terrainData.detailPrototypes.Length];
+				terrains[i].grass_detail = new detail_class[terrains[i].terrain.terrainData.detailPrototypes.Length];
 				if (terrains[i].terrain.terrainData.detailPrototypes.Length < terrains[0].terrain.terrainData.detailPrototypes.Length)
 				{
 					preterrain = terrains[i];
@@ -535,7 +531,7 @@ public partial class terraincomposer_save : MonoBehaviour
 				for (int j = 0; j < terrains[i].grass_detail.Length; j++)
 				{
 					terrains[i].grass_detail[j] = new detail_class();
-					terrains[i].grass_detail[j].detail = new int[(int) preterrain.detail_resolution, (int) preterrain.detail_resolution];
+					terrains[i].grass_detail[j].detail = new int[(int) terrains[i].detail_resolution, (int) terrains[i].detail_resolution];
 				}
 				terrains[i].grass = new float[terrains[i].terrain.terrainData.detailPrototypes.Length];
 			}
