@@ -33,6 +33,20 @@ public class generation_tests
 	}
 
 	[Fact]
+	public void steepness_filter_times_direction_subfilter()
+	{
+		Terrain terrain = terrain_with_heights("steepness", 0);
+		terraincomposer_save script = example_host.make_component(terrain);
+		example_host.add_layer(script, layer_output_enum.heightmap, filter_type_enum.Steepness);
+		script.subfilter.Add(new filter_class {type = filter_type_enum.Direction});
+		script.filter[0].presubfilter.filter_index.Add(0);
+		script.heightmap_output = true;
+		Assert.Equal(1, example_host.run(script));
+		// Rising 10 over 32 towards +x: 17.35 degrees of 90, and the slope faces -x, 270 degrees of 360.
+		Assert.Equal(17.354f/90*0.75f, terrain.terrainData.GetHeight(16, 16)/10, 3);
+	}
+
+	[Fact]
 	public void splat_follows_height()
 	{
 		Terrain terrain = terrain_with_heights("splat", 0);

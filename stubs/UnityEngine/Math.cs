@@ -20,7 +20,6 @@ namespace UnityEngine
 		public static Color operator +(Color x, Color y) { return new Color(x.r + y.r, x.g + y.g, x.b + y.b, x.a + y.a); }
 		public static Color operator -(Color x, Color y) { return new Color(x.r - y.r, x.g - y.g, x.b - y.b, x.a - y.a); }
 		public static Color operator *(Color x, float f) { return new Color(x.r*f, x.g*f, x.b*f, x.a*f); }
-		public override string ToString() { return "RGBA(" + r + ", " + g + ", " + b + ", " + a + ")"; }
 	}
 
 	public struct Vector2
@@ -45,8 +44,6 @@ namespace UnityEngine
 		public static Vector3 operator +(Vector3 p, Vector3 q) { return new Vector3(p.x + q.x, p.y + q.y, p.z + q.z); }
 		public static Vector3 operator -(Vector3 p, Vector3 q) { return new Vector3(p.x - q.x, p.y - q.y, p.z - q.z); }
 		public static Vector3 operator *(Vector3 p, float f) { return new Vector3(p.x*f, p.y*f, p.z*f); }
-		public static Vector3 operator *(float f, Vector3 p) { return p*f; }
-		public override string ToString() { return "(" + x + ", " + y + ", " + z + ")"; }
 	}
 
 	// Euler angles in degrees are applied z, then x, then y, as in the engine.

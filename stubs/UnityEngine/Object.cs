@@ -13,11 +13,10 @@ namespace UnityEngine
 
 		public static implicit operator bool(Object o) { return o != null && !o.destroyed; }
 
-		// Clones a GameObject with its components; any other object is copied as it is.
+		// Clones a GameObject with its components.
 		public static Object Instantiate(Object original)
 		{
-			GameObject source = original as GameObject;
-			if (source == null) return (Object) original.MemberwiseClone();
+			GameObject source = (GameObject) original;
 			GameObject clone = new GameObject(source.name + "(Clone)");
 			clone.transform.position = source.transform.position;
 			clone.transform.rotation = source.transform.rotation;
@@ -72,8 +71,6 @@ namespace UnityEngine
 
 		public Component GetComponent(Type type) { return components.Find(type.IsInstanceOfType); }
 
-		public T GetComponent<T>() where T : Component { return (T) GetComponent(typeof(T)); }
-
 		public T[] GetComponentsInChildren<T>() where T : Component
 		{
 			List<T> found = new List<T>();
@@ -117,8 +114,7 @@ namespace UnityEngine
 		}
 	}
 
-	public class Behaviour : Component {}
-	public class MonoBehaviour : Behaviour {}
+	public class MonoBehaviour : Component {}
 
 	public class Material : Object {}
 
