@@ -177,7 +177,7 @@ public partial class terraincomposer_save : MonoBehaviour
 			heightmap_output_layer = false;
 			measure_normal = false;
 		}
-		if (command.Contains("(cpo)")) 
+		if (command.Contains("(cpo)"))
 		{
 			objects_placed.Clear();
 			prelayers[index].objects_placed.Clear();
