@@ -15,7 +15,7 @@ public partial class terraincomposer_save : MonoBehaviour {
 		// from y down to y-8, which is 5 rows.
 		while (prelayer3.counter_y>=prelayer3.y-(generate_step*prelayer.prearea.step.y)) {
 			generate_call_time = Time.realtimeSinceStartup;
-			float yy=prelayer3.y;
+			float yy=prelayer3.counter_y;
 			// Once the row counter drops below the area's bottom edge, this prelayer is finished.
 			// The 0.5 margin keeps a row that lies exactly on yMin.
 			if (prelayer3.counter_y<(prelayer3.prearea.area.yMin-0.5f)) {
@@ -231,7 +231,7 @@ public partial class terraincomposer_save : MonoBehaviour {
 							// CALCULATE VALUE
 							int value=Mathf.FloorToInt(current_layer.tree_output.tree_value.curve.Evaluate(filter_value)*current_layer.tree_output.tree.Count);
 							if (value>current_layer.tree_output.tree.Count-1){
-								continue;}
+								value=current_layer.tree_output.tree.Count-1;}
 							if (value<0)
 								value=0;
 							
@@ -338,7 +338,7 @@ public partial class terraincomposer_save : MonoBehaviour {
 									preterrain.grass_detail[i].detail[detailmap_y,detailmap_x]=(int)(preterrain.grass[i]*settings.grass_density*(subfilter_value*current_layer.strength*filter_strength/(prelayer3.prearea.resolution*settings.resolution_density_conversion*(prelayer3.prearea.resolution*settings.resolution_density_conversion))));
 							}else{
 								for (int i=0; i<preterrain.grass.Length; i++) 
-									preterrain.grass_detail[i].detail[detailmap_y,detailmap_x]=(int)(preterrain.grass[i]*settings.grass_density);
+									preterrain.grass_detail[i].detail[detailmap_y,detailmap_x]=(int)(preterrain.grass[i]*settings.grass_density*subfilter_value*current_layer.strength*filter_strength);
 							}
 						}
 						// The per-cell grass buffer is cleared every time, so values do not carry
@@ -620,8 +620,10 @@ public partial class terraincomposer_save : MonoBehaviour {
 										prelayer3.y=prelayer3.counter_y;
 										if (prelayer3.x<=prelayer.prearea.area.xMax)
 											prelayer3.break_x_value=(prelayer3.x-prelayer3.prearea.area.x);
-										else
+										else {
 											prelayer3.y-=prelayer3.prearea.step.y;
+											prelayer3.break_x_value=0;
+										}
 										
 										prelayer_stack.Add(object_prefab.prelayer_index);
 										prelayer=prelayers[prelayer_stack[prelayer_stack.Count-1]];
@@ -635,6 +637,7 @@ public partial class terraincomposer_save : MonoBehaviour {
 											prelayer.prearea.rotation=rotation;
 											prelayer.prearea.rotation_active=true;
 										}
+										else prelayer.prearea.rotation_active=false;
 										// The child step is half the diagonal of step_old. For
 										// example, step_old 2 by 2 gives about 1.414 in both
 										// directions.
@@ -731,7 +734,7 @@ public partial class terraincomposer_save : MonoBehaviour {
 				
 				// BREAK AT MAX ROW COUNT COMBINE MESHES
 				if (row_object_count>break_x_step){
-					prelayer3.break_x_value=(xx-prelayer3.prearea.area.x)+prelayer3.prearea.step.x;
+					prelayer3.break_x_value=(prelayer3.x-prelayer3.prearea.area.x)+prelayer3.prearea.step.x;
 					row_object_count=0;
 					break_x=true;
 					prelayer3.y=prelayer3.counter_y;

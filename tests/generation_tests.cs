@@ -92,6 +92,10 @@ public class generation_tests
 		script.settings.resolution_density_min = 16;
 		Assert.Equal(1, example_host.run(script));
 		Assert.Equal(2, first.terrainData.GetDetailLayer(0, 0, 32, 32, 0)[5, 9]);
+		script.settings.resolution_density = false;
+		script.prelayers[0].layer[0].strength = 0.5f;
+		Assert.Equal(1, example_host.run(script));
+		Assert.Equal(4, first.terrainData.GetDetailLayer(0, 0, 32, 32, 0)[5, 9]);
 	}
 
 	[Fact]
@@ -133,6 +137,12 @@ public class generation_tests
 		example_host.add_layer(script, layer_output_enum.tree, filter_type_enum.Random).tree_output.tree.Add(new tree_class {height_start = 2, height_end = 2, width_start = 1, width_end = 2});
 		Assert.Equal(1, example_host.run(script));
 		foreach (TreeInstance t in terrain.terrainData.treeInstances) Assert.Equal(1, t.widthScale);
+		// On ground at the top, the Height filter gives 1, which picks the last tree.
+		Terrain top = terrain_with_heights("tree_top", 0, 1);
+		script = example_host.make_component(top);
+		example_host.add_layer(script, layer_output_enum.tree, filter_type_enum.Height).tree_output.tree.Add(new tree_class());
+		Assert.Equal(1, example_host.run(script));
+		Assert.NotEmpty(top.terrainData.treeInstances);
 	}
 
 	static object_class object_layer(terraincomposer_save script, string name, int place_max)
@@ -210,11 +220,11 @@ public class generation_tests
 		Assert.NotEqual(0, output.objects_placed_rot[0].y);
 	}
 
-	[Fact]
-	public void child_area_placed_around_each_object()
+	// Two objects named parent_name, each with child prelayer 1 around it, which places three
+	// child_name objects.
+	static object_class child_area(terraincomposer_save script, string parent_name, string child_name)
 	{
-		terraincomposer_save script = example_host.make_component(example_host.make_terrain("child", 0));
-		object_class hut = object_layer(script, "Hut", 2);
+		object_class hut = object_layer(script, parent_name, 2);
 		hut.prelayer_created = true;
 		hut.prelayer_index = 1;
 		prelayer_class child = new prelayer_class {index = 1};
@@ -222,11 +232,20 @@ public class generation_tests
 		child.prearea.area_old = new Rect(-2, -2, 4, 4);
 		child.prearea.step_old = new Vector2(2, 2);
 		script.prelayers.Add(child);
-		object_class fence = object_layer(script, "Fence", 3);
+		object_class fence = object_layer(script, child_name, 3);
 		child.layer.Add(script.prelayers[0].layer[1]);
 		script.prelayers[0].layer.RemoveAt(1);
 		fence.parent = null;
 		hut.object_child.Add(fence);
+		return hut;
+	}
+
+	[Fact]
+	public void child_area_placed_around_each_object()
+	{
+		terraincomposer_save script = example_host.make_component(example_host.make_terrain("child", 0));
+		object_class hut = child_area(script, "Hut", "Fence");
+		object_class fence = hut.object_child[0];
 		Assert.Equal(1, example_host.run(script));
 		Assert.Equal(2, hut.placed);
 		Assert.Equal(6, fence.placed);
@@ -241,6 +260,34 @@ public class generation_tests
 			Assert.InRange(placed.position.x - placed.parent.position.x, -2, 2.5f);
 			Assert.InRange(placed.position.z - placed.parent.position.z, -2.5f, 2);
 		}
+	}
+
+	[Fact]
+	public void child_area_turned_with_its_object_and_resumed_after_row_break()
+	{
+		// The second run breaks each row after every object, also inside the turned child area.
+		int[] break_x_step = {50, 0};
+		string[][] walls = new string[2][];
+		for (int run = 0; run < 2; run++)
+		{
+			terraincomposer_save script = example_host.make_component(example_host.make_terrain("turned", 0));
+			object_class tower = child_area(script, "Tower" + run, "Wall" + run);
+			// The map turns the first tower, at x 1, by 45 degrees, and not the second, at x 2.
+			tower.rotation_map.active = true;
+			tower.rotation_map.preimage.image.Add(new Texture2D(32, 1));
+			tower.rotation_map.preimage.image[0].SetPixel(1, 0, new Color(0.125f, 0, 0));
+			script.break_x_step = break_x_step[run];
+			Assert.Equal(1, example_host.run(script));
+			walls[run] = new string[tower.object_child[0].placed];
+			for (int i = 0; i < walls[run].Length; i++)
+			{
+				Transform placed = GameObject.Find("Wall" + run + "_" + i).transform;
+				walls[run][i] = placed.parent.position.x + " " + placed.position.x.ToString("0.00") + " " + placed.position.z.ToString("0.00");
+			}
+		}
+		// The second tower's area is not turned, so its walls lie along one row.
+		Assert.Equal(new string[] {"2 1.41 30.17", "2 2.83 30.17", "2 4.24 30.17"}, walls[0][^3..]);
+		Assert.Equal(walls[0], walls[1]);
 	}
 
 	[Fact]
