@@ -1,6 +1,4 @@
-using scg = System.Collections.Generic;
 using UnityEngine;
-using Boo.Lang.Runtime;
 public partial class terraincomposer_save : MonoBehaviour {
 
 	/// <summary>
