@@ -43,13 +43,13 @@ public partial class terraincomposer_save : MonoBehaviour
 	/// </summary>
 	public virtual bool terrains_check_double(terrain_class preterrain)
 	{
-		bool terrains_check_double_ = false;
+		bool is_double = false;
 		for (int i = 0; i < terrains.Count; i++) if (terrains[i].terrain == preterrain.terrain && preterrain.terrain != null && terrains[i] != preterrain)
 			{
 				preterrain.terrain = null;
-				terrains_check_double_ = true;
+				is_double = true;
 			}
-		return terrains_check_double_;
+		return is_double;
 	}
 
 	/// <summary>
@@ -80,7 +80,6 @@ public partial class terraincomposer_save : MonoBehaviour
 		GameObject o = null;
 		for (int i = 0; i < terrains.Count; i++)
 		{
-			o = null;
 			if (terrains[i].name != string.Empty)
 			{
 				o = GameObject.Find(terrains[i].name);
@@ -135,7 +134,6 @@ public partial class terraincomposer_save : MonoBehaviour
 	public virtual float calc_color_pos(Color color, Color color_start, Color color_end)
 	{
 		Color a = color_start;
-		Color color_diff = new Color();
 		if (!(color_start.r <= color_end.r))
 		{
 			color_start.r = color_end.r;
@@ -151,31 +149,28 @@ public partial class terraincomposer_save : MonoBehaviour
 			color_start.b = color_end.b;
 			color_end.b = a.b;
 		}
-		color_diff = color_end - color_start;
+		Color color_diff = color_end - color_start;
 		color -= color_start;
-		float calc_color_pos_ = new float();
 		// Any channel below the range start or above its end gives 0. This is the same result as a
 		// color exactly at the start, so callers cannot tell the two apart.
-		if (color.r < 0 || color.g < 0 || !(color.b >= 0)) calc_color_pos_ = 0;
-		else if (color.r > color_diff.r || color.g > color_diff.g || !(color.b <= color_diff.b)) calc_color_pos_ = 0;
+		if (color.r < 0 || color.g < 0 || !(color.b >= 0)) return 0;
+		else if (color.r > color_diff.r || color.g > color_diff.g || !(color.b <= color_diff.b)) return 0;
 		else
 		{
 			float divideby = color_diff.r + color_diff.g + color_diff.b;
 			float value = color.r + color.g + color.b;
 			// A zero-width range, where start equals end, returns 1 instead of dividing by zero.
-			calc_color_pos_ = divideby == 0 ? 1 : value / divideby;
+			return divideby == 0 ? 1 : value / divideby;
 		}
-		return calc_color_pos_;
 	}
 
 	/// <summary>
 	/// This is an inclusive per-channel box test on r, g and b, with the ends sorted per channel
-	/// first. Alpha is ignored. The nested ternaries reduce to the plain result of the condition.
+	/// first. Alpha is ignored.
 	/// </summary>
 	public virtual bool color_in_range(Color color, Color color_start, Color color_end)
 	{
 		Color a = color_start;
-		bool color_in_range_ = new bool();
 		if (!(color_start.r <= color_end.r))
 		{
 			color_start.r = color_end.r;
@@ -191,13 +186,8 @@ public partial class terraincomposer_save : MonoBehaviour
 			color_start.b = color_end.b;
 			color_end.b = a.b;
 		}
-		color_in_range_ = (!(!(color.r < color_start.r) && !(color.r > color_end.r) && !(color.g < color_start.g) &&
-		                     !(color.g > color_end.g) && !(color.b < color_start.b) && !(color.b > color_end.b))
-			? false
-			: true)
-			? true
-			: false;
-		return color_in_range_;
+		return !(color.r < color_start.r) && !(color.r > color_end.r) && !(color.g < color_start.g) &&
+		       !(color.g > color_end.g) && !(color.b < color_start.b) && !(color.b > color_end.b);
 	}
 
 	/// <summary>
@@ -237,10 +227,10 @@ public partial class terraincomposer_save : MonoBehaviour
 	public virtual void convert_24to8_bit(float value)
 	{
 		value *= 8388608;
-		uint short_num = (uint) value;
-		byte_hi2 = (int) (short_num >> 16);
-		byte_hi = (int) (short_num - (byte_hi2 << 16) >> 8);
-		byte_lo = (int) (short_num - (byte_hi2 << 16) - (byte_hi << 8));
+		uint num = (uint) value;
+		byte_hi2 = (int) (num >> 16);
+		byte_hi = (int) (num - (byte_hi2 << 16) >> 8);
+		byte_lo = (int) (num - (byte_hi2 << 16) - (byte_hi << 8));
 	}
 
 	/// <summary>
@@ -257,7 +247,6 @@ public partial class terraincomposer_save : MonoBehaviour
 		int[] ind = null;
 		Mesh mesh = null;
 		Vector3 pivot = new Vector3();
-		Vector3 cam_rot = new Vector3();
 		Transform local_transform = null;
 		texture.wrapMode = TextureWrapMode.Clamp;
 		if (meshcapture_tool_pivot) pivot = meshcapture_tool_pivot.position;
@@ -269,7 +258,7 @@ public partial class terraincomposer_save : MonoBehaviour
 			texture.SetPixels(colors);
 			foreach (MeshFilter meshfilter in meshfilters)
 			{
-				mesh = ((MeshFilter) meshfilter.GetComponent(typeof(MeshFilter))).sharedMesh;
+				mesh = meshfilter.sharedMesh;
 				if (!mesh) continue;
 				vertices = mesh.vertices;
 				ind = mesh.triangles;
@@ -283,10 +272,8 @@ public partial class terraincomposer_save : MonoBehaviour
 					pos[0] = local_transform.TransformPoint(vertices[ind0]) - pivot;
 					pos[1] = local_transform.TransformPoint(vertices[ind1]) - pivot;
 					pos[2] = local_transform.TransformPoint(vertices[ind2]) - pivot;
-					Vector3 pos0 = pos[0];
 					Vector3 normal0 = normals[ind0];
 					normal0.Normalize();
-					pos0.Normalize();
 					color1 = meshcapture_tool_color;
 					if (meshcapture_tool_shadows)
 					{
@@ -318,8 +305,6 @@ public partial class terraincomposer_save : MonoBehaviour
 					pos[2].z = pos[2].z + meshcapture_tool_image_height/2;
 					pos[2].y = pos[2].y + meshcapture_tool_image_height/2;
 					float camera_x = 0;
-					float camera_y = 700;
-					float camera_z = 900;
 					Line(texture, (int) (pos[0].x - camera_x), (int) pos[0].z, (int) (pos[1].x - camera_x), (int) pos[1].z, color1);
 					Line(texture, (int) (pos[0].x - camera_x), (int) pos[0].z, (int) (pos[2].x - camera_x), (int) pos[2].z, color1);
 					Line(texture, (int) (pos[1].x - camera_x), (int) pos[1].z, (int) (pos[2].x - camera_x), (int) pos[2].z, color1);
@@ -330,8 +315,7 @@ public partial class terraincomposer_save : MonoBehaviour
 			if (meshcapture_tool_save_scale)
 			{
 				Color ccolor = convert_float_to_color(meshcapture_tool_scale);
-				Color pcolor = new Color();
-				pcolor = texture.GetPixel(0, 0);
+				Color pcolor = texture.GetPixel(0, 0);
 				pcolor[3] = ccolor[0];
 				texture.SetPixel(0, 0, pcolor);
 				pcolor = texture.GetPixel(1, 0);
@@ -416,8 +400,7 @@ public partial class terraincomposer_save : MonoBehaviour
 
 	public virtual void texture_fill_color(Texture2D texture1, Color color)
 	{
-		float pixels_no = texture1.width*texture1.height;
-		Color[] pixels = new Color[(int)pixels_no];
+		Color[] pixels = new Color[texture1.width*texture1.height];
 		for (int i = 0; i < pixels.Length; i++) pixels[i] = color;
 		texture1.SetPixels(0, 0, texture1.width, texture1.height, pixels);
 	}

@@ -94,9 +94,7 @@ public partial class terraincomposer_save : MonoBehaviour {
 				}
 				float xx=prelayer3.x;
 				float yyy=prelayer3.counter_y;
-				bool skip;
-				
-				skip=false;
+				bool skip=false;
 				// In world mode, and in child prelayers, a point can lie on any terrain or on
 				// none. Points outside every terrain rect are skipped, and preterrain is switched
 				// to the terrain that holds the point.
@@ -551,8 +549,7 @@ public partial class terraincomposer_save : MonoBehaviour {
 							
 							if (place_object) {
 								
-								GameObject object_temp = null;
-								object_temp=(GameObject)Object.Instantiate(object_prefab.object1,position,Quaternion.Euler(rotation));
+								GameObject object_temp=(GameObject)Object.Instantiate(object_prefab.object1,position,Quaternion.Euler(rotation));
 								
 								object_temp.transform.localScale=scale;
 								int combine_condition=0;

@@ -85,7 +85,6 @@ namespace UnityEngine
 		public GameObject gameObject;
 		public Transform transform { get { return gameObject.transform; } }
 		public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
-		public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
 	}
 
 	// World position, rotation and scale; a parent keeps the child's world position, as in the editor.
