@@ -655,7 +655,7 @@ public partial class terraincomposer_save : MonoBehaviour {
 					// With stitch on, edge pixels copy the alpha of the neighbouring terrain so
 					// seams match. Otherwise the layer's splat values are added.
 					if (current_layer.output == layer_output_enum.color || current_layer.output == layer_output_enum.splat) {
-						bool temp_bool=false;
+						bool stitched=false;
 						if (current_layer.stitch){
 							if (map_y==preterrain.splatmap_resolution-1){
 								for (int i=0; i<terrains.Count; i++) {
@@ -663,7 +663,7 @@ public partial class terraincomposer_save : MonoBehaviour {
 										if (i==preterrain.index) continue;
 										for (int iii=0; iii<preterrain.splat_length; iii++)
 											preterrain.splat_layer[iii]=get_terrain_alpha(terrains[i],(int)(map_x*(terrains[i].splatmap_resolution/preterrain.splatmap_resolution)),0,iii);
-										temp_bool=true;
+										stitched=true;
 										break;
 									}
 								}
@@ -674,13 +674,13 @@ public partial class terraincomposer_save : MonoBehaviour {
 									if (terrains[i].rect.Contains(new Vector2(xx-preterrain.splatmap_conversion.x,preterrain.rect.center.y))){
 										for (int iii=0; iii<preterrain.splat_length; iii++)
 											preterrain.splat_layer[iii]=get_terrain_alpha(terrains[i],(int)(terrains[i].splatmap_resolution-1),(int)(map_y*(terrains[i].splatmap_resolution/preterrain.splatmap_resolution)),iii);
-										temp_bool=true;
+										stitched=true;
 										break;
 									}
 								}
 							}
 						}
-						if (temp_bool==false)
+						if (stitched==false)
 							for (int iii=0; iii<preterrain.splat.Length; iii++) // WRITE TO SPLAT
 								preterrain.splat_layer[iii]=preterrain.splat_layer[iii]+preterrain.splat[iii];
 						// The splat buffer is cleared after each layer so layers add only their
